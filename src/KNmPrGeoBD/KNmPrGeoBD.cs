@@ -63,10 +63,7 @@ namespace KNmPrGeoBD
                 
                 InicializaServer();
 
-                object res = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (res == null)
-                    return System.DBNull.Value;
-                else return res;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             catch (System.Exception ex)
             { throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message); }
@@ -384,11 +381,7 @@ namespace KNmPrGeoBD
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                object[] p_cont = (object[])pDataIN;
-                object[] pDataOUTLocal;
-                int vResul = com.EjecutarSQL(p_cont, out pDataOUTLocal, out pStError);
-                pDataOUT = pDataOUTLocal;
-                return vResul;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (System.Exception ex)
             { throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message); }

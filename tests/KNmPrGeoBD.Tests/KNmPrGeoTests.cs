@@ -2,8 +2,11 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
+using System.Threading.Tasks;
 using KNmPrGeoBD;
 using KNmPrGeoWCF;
 using Xunit;
@@ -153,6 +156,33 @@ namespace KNmPrGeoBD.Tests
             object dataOut;
             COMException ex = Assert.Throws<COMException>(() => plain.Generic(new object[] { "a" }, out dataOut));
             Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
+        }
+
+        [Fact]
+        public void TimedOutWriteIsNotSentAgain()
+        {
+            KNmPrGeo server = SignIn();
+            object ownerData = null;
+            int errorCount;
+            AssertTimesOut(server, () => server.AS_ApplyUpdates("dspSlow", "delta", 0, out errorCount, ref ownerData));
+            object dataOut;
+            string error;
+            AssertTimesOut(server, () => server.EjecutarSQL(new object[] { "INSERT INTO EMPLEADOS VALUES (1)" }, out dataOut, out error));
+        }
+
+        // The stand-in prints each call before doing it: holding its console makes
+        // the call outlast a one-second operation timeout, and then complete.
+        private void AssertTimesOut(KNmPrGeo server, Action call)
+        {
+            object com = typeof(KNmPrGeo).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
+            ((IContextChannel)com).OperationTimeout = TimeSpan.FromSeconds(1);
+            Task<COMException> timedOut;
+            lock (Console.Out)
+            {
+                timedOut = Task.Factory.StartNew(() => Assert.Throws<COMException>(call), TaskCreationOptions.LongRunning);
+                Thread.Sleep(2000);
+            }
+            Assert.Contains("TimeoutException", timedOut.Result.Message);
         }
 
         [Fact]
