@@ -11,7 +11,7 @@ namespace KactusDiscovery
         /// <param name="valueB">Name of the service on that server.</param>
         public ServiceWrapper(string valueA, string valueB)
         {
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport),
                 new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
             channel = factory.CreateChannel();
         }

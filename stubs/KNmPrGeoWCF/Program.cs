@@ -19,7 +19,7 @@ namespace KNmPrGeoWCF
         public static ServiceHost Open(int port)
         {
             ServiceHost host = new ServiceHost(typeof(AppServer));
-            host.AddServiceEndpoint(typeof(IKNmPrGeoWCF), new NetTcpBinding(SecurityMode.None),
+            host.AddServiceEndpoint(typeof(IKNmPrGeoWCF), new NetTcpBinding(SecurityMode.Transport),
                 "net.tcp://localhost:" + port + "/KNmPrGeoWCF");
             host.Open();
             return host;
