@@ -229,13 +229,13 @@ namespace KNmPrGeoBD
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (System.Exception ex)
             { throw new System.Runtime.InteropServices.COMException(ex.Message); }

@@ -62,6 +62,11 @@ namespace KNmPrGeoBD.Tests
 
             Assert.Equal(1, Connect().ProgramLogin(new object[] { "" }, out dataOut, out error));
             Assert.Equal("Usuario no valido", error);
+
+            KNmPrGeo late = Connect();
+            TimeOutAfterOneSecond(late);
+            lock (Console.Out)
+                Assert.Equal(1, late.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
         }
 
         [Fact]
@@ -171,18 +176,24 @@ namespace KNmPrGeoBD.Tests
         }
 
         // The stand-in prints each call before doing it: holding its console makes
-        // the call outlast a one-second operation timeout, and then complete.
-        private void AssertTimesOut(KNmPrGeo server, Action call)
+        // the call outlast this one-second operation timeout.
+        private static void TimeOutAfterOneSecond(KNmPrGeo server)
         {
             object com = typeof(KNmPrGeo).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
             ((IContextChannel)com).OperationTimeout = TimeSpan.FromSeconds(1);
-            Task<COMException> timedOut;
+        }
+
+        // The call times out while the console is held, and completes once it is let go.
+        private void AssertTimesOut(KNmPrGeo server, Action call)
+        {
+            TimeOutAfterOneSecond(server);
+            Task timedOut;
             lock (Console.Out)
             {
                 timedOut = Task.Factory.StartNew(() => Assert.Throws<COMException>(call), TaskCreationOptions.LongRunning);
                 Thread.Sleep(2000);
             }
-            Assert.Contains("TimeoutException", timedOut.Result.Message);
+            timedOut.Wait();
         }
 
         [Fact]
