@@ -6,7 +6,7 @@ namespace KNmPrGeoBD
     [Guid("40A88B2D-40A6-44F0-B034-25E764BB3BAC"), ComVisible(true)]
     public interface IKNmPrGeo
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string appServer, string serviceName);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 

@@ -13,8 +13,8 @@ namespace KNmPrGeoBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_appServer;
+        private string g_serviceName;
 
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
@@ -23,16 +23,16 @@ namespace KNmPrGeoBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_appServer, g_serviceName);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string appServer, string serviceName)
         {
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
-            com = new ServiceWrapper<ServiceReference.IKNmPrGeoWCF>(valueA, valueB).Channel;
+            this.g_appServer = appServer;
+            this.g_serviceName = serviceName;
+            com = new ServiceWrapper<ServiceReference.IKNmPrGeoWCF>(appServer, serviceName).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)

@@ -7,12 +7,12 @@ namespace KactusDiscovery
     {
         private T channel;
 
-        /// <param name="valueA">Application server: host or host:port.</param>
-        /// <param name="valueB">Name of the service on that server.</param>
-        public ServiceWrapper(string valueA, string valueB)
+        /// <param name="appServer">Application server: host or host:port.</param>
+        /// <param name="serviceName">Name of the service on that server.</param>
+        public ServiceWrapper(string appServer, string serviceName)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport),
-                new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+                new EndpointAddress("net.tcp://" + appServer + "/" + serviceName));
             channel = factory.CreateChannel();
         }
 
