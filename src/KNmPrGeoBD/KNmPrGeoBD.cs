@@ -12,7 +12,7 @@ namespace KNmPrGeoBD
         private ServiceReference.IKNmPrGeoWCF com = null;
         private object g_data_in;
         private object g_data_out;
-        private string g_Txterror;
+        private string g_txtError;
         private string g_appServer;
         private string g_serviceName;
 
@@ -24,8 +24,8 @@ namespace KNmPrGeoBD
         private void InicializaServer()
         {
             Set_Appserver(g_appServer, g_serviceName);
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
-                throw new COMException(g_Txterror);
+            if (ProgramLogin(g_data_in, out g_data_out, out g_txtError) == 1)
+                throw new COMException(g_txtError);
         }
 
         public void Set_Appserver(string appServer, string serviceName)
@@ -219,9 +219,9 @@ namespace KNmPrGeoBD
                 g_data_in = p_data_in;
                 object[] dataIn = (object[])p_data_in;
                 object[] pDataOUT;
-                int dataOut = com.ProgramLogin(dataIn, out pDataOUT, out p_txtError);
+                int result = com.ProgramLogin(dataIn, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
-                return dataOut;
+                return result;
             }
             catch (System.ServiceModel.FaultException ex)
             { throw new System.Runtime.InteropServices.COMException(ex.Message); }
@@ -243,22 +243,22 @@ namespace KNmPrGeoBD
 
         public int Generic(object pDataIN, out object pDataOUT)
         {
-            object[] strDataIn;
+            object[] dataIn;
             if (pDataIN is System.DBNull)
             {
-                strDataIn = new object[1];
-                strDataIn[0] = "";
+                dataIn = new object[1];
+                dataIn[0] = "";
             }
             else
             {
-                strDataIn = (object[])pDataIN;
+                dataIn = (object[])pDataIN;
             }
             try
             {
                 object[] pDataOUTLocal;
-                int dataOut = com.Generic(strDataIn, out pDataOUTLocal);
+                int result = com.Generic(dataIn, out pDataOUTLocal);
                 pDataOUT = pDataOUTLocal;
-                return dataOut;
+                return result;
             }
             catch (System.ServiceModel.FaultException ex)
             { throw new System.Runtime.InteropServices.COMException(ex.Message); }
