@@ -60,9 +60,7 @@ namespace KNmPrGeoBD
             }
             catch (TimeoutException ex)
             {
-                
                 InicializaServer();
-
                 throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             catch (System.Exception ex)
@@ -327,8 +325,7 @@ namespace KNmPrGeoBD
             try
             {
                 object[] p_cont = (object[])pDataIN;
-                Int32 vResul = com.GenerarRMT(p_cont);
-                return vResul;
+                return com.GenerarRMT(p_cont);
             }
             catch (System.ServiceModel.FaultException ex)
             { throw new System.Runtime.InteropServices.COMException(ex.Message); }
